@@ -1,11 +1,18 @@
 namespace CassiniSwitch
 {
+    using System;
     using System.Windows;
     using CassiniSwitch.View;
     using CassiniSwitch.ViewModel;
 
     public class App : Application
     {
+        [STAThread]
+        public static void Main()
+        {
+            new App().Run();
+        }
+
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
