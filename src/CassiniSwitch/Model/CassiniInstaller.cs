@@ -345,7 +345,7 @@ namespace CassiniSwitch.Model
 					if (MessageBox.Show("The Cassini application to be installed is currently running. Terminate and continue?", "Process running",
 						MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
 					{
-						return;
+						throw new OperationCanceledException("The running Cassini application was not terminated.");
 					}
 					try
 					{
