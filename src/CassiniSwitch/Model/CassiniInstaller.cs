@@ -255,7 +255,7 @@ namespace CassiniSwitch.Model
 		public void InstallCassini(int vsVersion, bool x64)
 		{
 			// This holds "x64" or "x86" and selects the embedded resource folder.
-			string platform = x64 ? "x64" : "x86";
+			string bitness = x64 ? "x64" : "x86";
 			string installDir = GetInstallDirectory(vsVersion);
 			string backupDir = installDir + "_orig";
 
@@ -303,15 +303,15 @@ namespace CassiniSwitch.Model
 				// build, renamed to the unsuffixed name that GetExecutablePath expects.
 				if (vsVersion > 2008)
 				{
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer20.exe", installDir);
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer20.exe.config", installDir);
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer40.exe", installDir);
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer40.exe.config", installDir);
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer20.exe", installDir);
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer20.exe.config", installDir);
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer40.exe", installDir);
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer40.exe.config", installDir);
 				}
 				else
 				{
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer20.exe", installDir, "WebDev.WebServer.exe");
-					WriteResourceFile("appfiles." + platform, "WebDev.WebServer20.exe.config", installDir, "WebDev.WebServer.exe.config");
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer20.exe", installDir, "WebDev.WebServer.exe");
+					WriteResourceFile("appfiles." + bitness, "WebDev.WebServer20.exe.config", installDir, "WebDev.WebServer.exe.config");
 				}
 			}
 			catch (Exception ex)
